@@ -367,7 +367,7 @@ namespace TellaRix.Controls
                 cancelLink.IsEnabled       = false;
                 cancelLink.Foreground      = new SolidColorBrush(Colors.Blue);
 
-                string downloadURL = "http://eldavan.com/downloads/garsara/uploads/" + message.ExtraInfo3;
+                string downloadURL = System.Configuration.ConfigurationManager.AppSettings["UploadsUrl"] + message.ExtraInfo3;
                 string baseDir     = Registry.WorkingDir + "Received Files";
                 string userDir     = baseDir + "\\" + message.SenderLogon;
                 string fileName    = Path.GetFileName(Convert.ToString(message.ExtraInfo1));
@@ -623,7 +623,7 @@ namespace TellaRix.Controls
                                         try
                                         {
                                             string filename    = clientSvc.GetWebsiteThumbnail(url, -1, -1, -1, -1);
-                                            string downloadURL = "http://www.eldavan.com/downloads/garsara/uploads/" + filename;
+                                            string downloadURL = System.Configuration.ConfigurationManager.AppSettings["UploadsUrl"] + filename;
                                             string tempDir     = Registry.WorkingDir + "Temp";
                                             if(!Directory.Exists(tempDir))
                                                 Directory.CreateDirectory(tempDir);
@@ -813,7 +813,7 @@ namespace TellaRix.Controls
                                   if(message.MessageType == LocalMessageTypes.MY_INFO_CHANGED)
                                       SetOutgoingTB();
 
-                                  if((message.MessageType == LocalMessageTypes.SERVER_STATUS_CHANGED)
+                                  if((message.MessageType == LocalMessageTypes.CONNECTION_FAULTED)
                                      && (message.MessageData != null)
                                      && (message.MessageData is GARSARAMessage))
                                   {

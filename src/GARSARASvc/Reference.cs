@@ -635,4 +635,232 @@ namespace TellaRix.GARSARASvc {
             this.Body = Body;
         }
     }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "3.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="MessageTypes", Namespace="http://tempuri.org/")]
+    public enum MessageTypes : int {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_REQUEST_LOGON = 0,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_LOGON_SUCCESS = 1,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_LOGON_DENIED = 2,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_LOGON = 3,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_LEAVING = 4,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_REQUEST_CREATION = 5,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_CREATION_SUCCESS = 6,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_CREATION_DENIED = 7,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        GLOBAL_MESSAGE = 8,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        PRIVATE_MESSAGE = 9,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_TYPING_GLOBAL = 10,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_TYPING_PRIVATE = 11,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_CHANGED_PROFILE = 12,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_CHANGED_IMAGE = 13,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_CHANGED_AWAYSTATUS = 14,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_CLOAKSTATUS_CHANGE = 15,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_STATE_AWAY = 16,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_STATE_BUSY = 17,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_STATE_NORMAL = 18,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_REQUEST_PROFILE = 19,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_REQUEST_PROFILE_IMAGE = 20,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        SERVER_PROFILE_RESPONSE = 21,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        SERVER_PROFILE_IMAGE_RESPONSE = 22,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_REQUEST_MESSAGES = 23,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        SERVER_DBMESSAGES_REPONSE = 24,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        USER_REQUEST_USERLIST = 25,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        SERVER_USERLIST_RESPONSE = 26,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        GLOBAL_FILE_XFER = 27,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        PRIVATE_FILE_XFER = 28,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        FILE_XFER_PART_REQUEST = 29,
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="GetWebStreamRequestBody", Namespace="http://tempuri.org/")]
+    public partial class GetWebStreamRequestBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public string url;
+        
+        public GetWebStreamRequestBody() {
+        }
+        
+        public GetWebStreamRequestBody(string url) {
+            this.url = url;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.Runtime.Serialization.DataContractAttribute(Name="GetWebStreamResponseBody", Namespace="http://tempuri.org/")]
+    public partial class GetWebStreamResponseBody {
+        
+        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
+        public byte[] GetWebStreamResult;
+        
+        public GetWebStreamResponseBody() {
+        }
+        
+        public GetWebStreamResponseBody(byte[] GetWebStreamResult) {
+            this.GetWebStreamResult = GetWebStreamResult;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class GetWebStreamResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="GetWebStreamResponse", Namespace="http://tempuri.org/", Order=0)]
+        public GetWebStreamResponseBody Body;
+        
+        public GetWebStreamResponse() {
+        }
+        
+        public GetWebStreamResponse(GetWebStreamResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class HandleServerMessageRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="HandleServerMessage", Namespace="http://tempuri.org/", Order=0)]
+        public HandleServerMessageRequestBody Body;
+        
+        public HandleServerMessageRequest() {
+        }
+        
+        public HandleServerMessageRequest(HandleServerMessageRequestBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
+    public partial class HandleServerMessageResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Name="HandleServerMessageResponse", Namespace="http://tempuri.org/", Order=0)]
+        public HandleServerMessageResponseBody Body;
+        
+        public HandleServerMessageResponse() {
+        }
+        
+        public HandleServerMessageResponse(HandleServerMessageResponseBody Body) {
+            this.Body = Body;
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="GARSARASvc.ServiceSoap")]
+    public interface ServiceSoap {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/HandleServerMessage", ReplyAction="*")]
+        HandleServerMessageResponse HandleServerMessage(HandleServerMessageRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/GetWebStream", ReplyAction="*")]
+        GetWebStreamResponse GetWebStream(GetWebStreamRequest request);
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    public interface ServiceSoapChannel : ServiceSoap, System.ServiceModel.IClientChannel {
+    }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
+    public partial class ServiceSoapClient : System.ServiceModel.ClientBase<ServiceSoap>, ServiceSoap {
+        
+        public ServiceSoapClient() {
+        }
+        
+        public ServiceSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        HandleServerMessageResponse ServiceSoap.HandleServerMessage(HandleServerMessageRequest request) {
+            return base.Channel.HandleServerMessage(request);
+        }
+        
+        public GARSARAMessage HandleServerMessage(GARSARAMessage message) {
+            HandleServerMessageRequest inValue = new HandleServerMessageRequest();
+            inValue.Body = new HandleServerMessageRequestBody();
+            inValue.Body.message = message;
+            HandleServerMessageResponse retVal = ((ServiceSoap)(this)).HandleServerMessage(inValue);
+            return retVal.Body.HandleServerMessageResult;
+        }
+        
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+        GetWebStreamResponse ServiceSoap.GetWebStream(GetWebStreamRequest request) {
+            return base.Channel.GetWebStream(request);
+        }
+        
+        public byte[] GetWebStream(string url) {
+            GetWebStreamRequest inValue = new GetWebStreamRequest();
+            inValue.Body = new GetWebStreamRequestBody();
+            inValue.Body.url = url;
+            GetWebStreamResponse retVal = ((ServiceSoap)(this)).GetWebStream(inValue);
+            return retVal.Body.GetWebStreamResult;
+        }
+    }
 }

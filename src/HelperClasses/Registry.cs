@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using TellaRix.GARSARASvc;
 using TellaRix.Core;
+using TellaRix.Windows;
 
 namespace TellaRix.HelperClasses
 {

@@ -99,7 +99,7 @@ namespace TellaRix.Views
         {
             this.Dispatcher.Invoke(new Action(() =>
             {
-                if (message.MessageType == LocalMessageType.ENGINE_CONNECT_FAIL)
+                if (message.MessageType == LocalMessageTypes.CONNECTION_FAULTED)
                 {
                     // Only a failed connection re-enables the view. Any other local message leaves
                     // it as it is.

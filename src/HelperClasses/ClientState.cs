@@ -1,0 +1,8 @@
+namespace TellaRix.HelperClasses
+{
+    public enum ClientState
+    {
+        ONLINE,
+        OFFLINE
+    }
+}
