@@ -138,11 +138,7 @@ namespace TellaRix.Windows
             _globalSelector.IsSelected = true;
             _chatTabs.SelectionChanged += OnTabSelectionChanged;
             Registry.NotifyListeners(new LocalMessage { MessageType = LocalMessageTypes.MY_INFO_CHANGED });
-            Registry.Engine.SendMessageToServer(new GARSARAMessage
-                {
-                    MessageType = MessageTypes.USER_REQUEST_PROFILE_IMAGE,
-                    ReceiverLogon = Registry.MyInfo.Username
-                });
+            RequestProfileImage(Registry.MyInfo.Username);
             _retrieveTimer.Interval = TimeSpan.FromSeconds(Registry.Settings.RetrieveTimerInterval);
             _refreshTimer.Interval = TimeSpan.FromSeconds(Registry.Settings.RefreshtimerInterval);
             _retrieveTimer.Start();
@@ -160,18 +156,19 @@ namespace TellaRix.Windows
                 if (username == Registry.MyInfo.Username)
                     continue;
                 online.Add(username);
-                if (GetCLItem(username) == null)
-                    AddContact(member);
+                BackgroundTextBlock selector = GetCLItem(username);
+                if (selector == null)
+                    selector = AddContact(member);
                 else
                     UpdateContactSelector(member);
-                SetClientOnline(GetCLItem(username), true, ClientState.ONLINE);
+                SetClientOnline(selector, true, ClientState.ONLINE);
             }
             foreach (KeyValuePair<string, BackgroundTextBlock> contact in _contacts)
                 if (!online.Contains(contact.Key))
                     SetClientOnline(contact.Value, false, ClientState.OFFLINE);
         }
 
-        private void AddContact(GARSARAMember member)
+        private BackgroundTextBlock AddContact(GARSARAMember member)
         {
             var client = new GARSARALocalClient { MemberObject = member };
             var selector = new BackgroundTextBlock { AssociatedClient = client, Margin = new Thickness(2) };
@@ -187,6 +184,7 @@ namespace TellaRix.Windows
             _chatTabs.Items.Add(tab);
             _contacts.Add(client.Username, selector);
             UpdateContactSelector(member);
+            return selector;
         }
 
         /// <summary>
@@ -238,14 +236,19 @@ namespace TellaRix.Windows
                 ClearDropDownMessage("_notification_" + chat.AssociatedClient.Username);
                 if (!chat.IsMainWindow && !chat.AssociatedClient.FirstImageCheckCompleted)
                 {
-                    Registry.Engine.SendMessageToServer(new GARSARAMessage
-                        {
-                            MessageType = MessageTypes.USER_REQUEST_PROFILE_IMAGE,
-                            ReceiverLogon = chat.AssociatedClient.Username
-                        });
+                    RequestProfileImage(chat.AssociatedClient.Username);
                     chat.AssociatedClient.FirstImageCheckCompleted = true;
                 }
             }
+        }
+
+        private static void RequestProfileImage(string username)
+        {
+            Registry.Engine.SendMessageToServer(new GARSARAMessage
+                {
+                    MessageType = MessageTypes.USER_REQUEST_PROFILE_IMAGE,
+                    ReceiverLogon = username
+                });
         }
 
         #endregion

@@ -148,6 +148,7 @@ namespace GARSARAServer
         private GARSARAMessage Handle(GARSARAMessage message)
         {
             string sender = Key(message.SenderLogon);
+            string receiver = Key(message.ReceiverLogon);
             lock (_sync)
             {
                 GARSARAMember member;
@@ -194,7 +195,7 @@ namespace GARSARAServer
 
                     case MessageTypes.PRIVATE_MESSAGE:
                     case MessageTypes.PRIVATE_FILE_XFER:
-                        Relay(new[] { Key(message.ReceiverLogon), sender }, message);
+                        Relay(new[] { receiver, sender }, message);
                         return null;
 
                     case MessageTypes.USER_TYPING_GLOBAL:
@@ -202,7 +203,7 @@ namespace GARSARAServer
                         return null;
 
                     case MessageTypes.USER_TYPING_PRIVATE:
-                        Relay(new[] { Key(message.ReceiverLogon) }, message);
+                        Relay(new[] { receiver }, message);
                         return null;
 
                     case MessageTypes.USER_CHANGED_PROFILE:
@@ -232,16 +233,16 @@ namespace GARSARAServer
 
                     case MessageTypes.USER_REQUEST_PROFILE:
                         GARSARAMember whose;
-                        if (!_members.TryGetValue(Key(message.ReceiverLogon), out whose))
+                        if (!_members.TryGetValue(receiver, out whose))
                             return null;
                         return new GARSARAMessage { MessageType = MessageTypes.SERVER_PROFILE_RESPONSE, SenderLogon = whose.Username, Message = whose };
 
                     case MessageTypes.USER_REQUEST_PROFILE_IMAGE:
                         GARSARAMember pictured;
-                        if (!_members.TryGetValue(Key(message.ReceiverLogon), out pictured))
+                        if (!_members.TryGetValue(receiver, out pictured))
                             return null;
                         byte[] image;
-                        _images.TryGetValue(Key(message.ReceiverLogon), out image);
+                        _images.TryGetValue(receiver, out image);
                         return new GARSARAMessage { MessageType = MessageTypes.SERVER_PROFILE_IMAGE_RESPONSE, ReceiverLogon = pictured.Username, Message = image };
 
                     case MessageTypes.USER_LEAVING:
