@@ -16,7 +16,8 @@ namespace TellaRix.Windows
     /// <summary>
     /// Shows the login view, then the chat layout: selectors beside a tab control holding the
     /// global chat, the profile, the settings and a tab per contact. It polls the server for
-    /// queued messages and for the contact list, and hides to the tray when closed.
+    /// queued messages and for the contact list; closed, it ends the program before logon and
+    /// hides to the tray after it.
     /// </summary>
     public partial class MainClientWindow : IMessageListener
     {
@@ -366,9 +367,17 @@ namespace TellaRix.Windows
 
         private void OnClosing(object sender, CancelEventArgs e)
         {
-            // Closing hides the window to the tray; only ShutdownApplication ends the program.
+            // Before logon closing ends the program, as nothing else could; after it, closing
+            // hides the window to the tray and only ShutdownApplication ends the program.
             if (_shuttingDown)
                 return;
+            if (Registry.MyInfo == null)
+            {
+                // The window is closing already, so it is not cancelled and not closed again:
+                // Application.Shutdown only queues the shutdown.
+                ShutdownApplication();
+                return;
+            }
             e.Cancel = true;
             Hide();
         }

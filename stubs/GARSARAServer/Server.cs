@@ -1,5 +1,6 @@
 // Stands in for the GARSARA web service, its relay service and its uploads folder, which cannot be
-// had: a small HttpListener server on localhost that speaks the exchange in shared/PROTOCOL.md.
+// had: a small HttpListener server on localhost that answers the client's SOAP calls (Handle lists
+// the messages it answers) and serves the uploaded files.
 // State lives in memory; uploads go to a folder beside the program.
 using System;
 using System.Collections.Generic;
