@@ -388,7 +388,7 @@ namespace TellaRix.Controls
 
                 downloadLink.Click += delegate
                 {
-                    _ongoingXferCount++;
+                    Interlocked.Increment(ref _ongoingXferCount);
                     para.Inlines.Add(downloadedBytesIntroRun);
                     para.Inlines.Add(downloadedBytesRun);
                     para.Inlines.Add(downloadSpeedIntroRun);
@@ -448,7 +448,7 @@ namespace TellaRix.Controls
                                       };
                     AsyncCompletedEventHandler clientDownloadCompletedHandler = (s, completedParms) =>
                                                                                 {
-                                                                                    _ongoingXferCount--;
+                                                                                    Interlocked.Decrement(ref _ongoingXferCount);
                                                                                     (cancelLink.Inlines.FirstInline as Run).Text = "";
                                                                                     cancelLink.IsEnabled = false;
                                                                                     downloadLink.IsEnabled = true;
@@ -615,7 +615,7 @@ namespace TellaRix.Controls
                                 var clientSvc = new RelaySvc.ServiceSoapClient();
                                 var image     = new Image();
                                 ToolTipService.SetShowDuration(image, Int16.MaxValue);
-                                string url = matches[count].Value;
+                                string url = matches[count].Groups[1].Value;
                                 para.Inlines.Add(image);
                                 ThreadPool.QueueUserWorkItem(
                                     delegate
@@ -733,7 +733,7 @@ namespace TellaRix.Controls
                         hp.TextDecorations = messageRun.TextDecorations;
                         hp.Foreground    = new SolidColorBrush(Colors.Blue);
                         hp.Click        += hp_Click;
-                        hp.Tag           = matches[count].Value.Trim();
+                        hp.Tag           = matches[count].Groups[1].Value;
                         para.Inlines.Add(hp);
                     }
 
@@ -772,7 +772,12 @@ namespace TellaRix.Controls
             var hp = sender as Hyperlink;
             try
             {
-                Process.Start(hp.Tag.ToString());
+                // Links come from other users, so only web addresses are opened, never a local file.
+                string url = hp.Tag.ToString();
+                Uri uri;
+                if(Uri.TryCreate(url.StartsWith("www.", StringComparison.OrdinalIgnoreCase) ? "http://" + url : url, UriKind.Absolute, out uri)
+                   && (uri.Scheme != Uri.UriSchemeFile))
+                    Process.Start(uri.AbsoluteUri);
             }
             catch(Exception ex) { }
         }
@@ -952,7 +957,7 @@ namespace TellaRix.Controls
                     hp.TextDecorations = messageRun.TextDecorations;
                     hp.Foreground = new SolidColorBrush(Colors.Blue);
                     hp.Click += hp_Click;
-                    hp.Tag = matches[count].Value.Trim();
+                    hp.Tag = matches[count].Groups[1].Value;
                     para.Inlines.Add(hp);
                 }
 
@@ -1076,9 +1081,10 @@ namespace TellaRix.Controls
                         }
                         #region trigger event
 
+                        FileStream inputStream = null;
                         try
                         {
-                            _ongoingXferCount++;
+                            Interlocked.Increment(ref _ongoingXferCount);
                             Registry.MainWindow.SetDropDownMessage(string.Format("Sending File To Server: {0}", fileInfo.Name), string.Format("_upload_{0}", fileInfo.Name));
                             GARSARAMessage garsaraMessage = null;
                             bool       cancel     = false;
@@ -1095,7 +1101,7 @@ namespace TellaRix.Controls
                                 return;
                             }
                                 
-                            var             inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                            inputStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                             byte[]          hash        = chksumMD5.ComputeHash(inputStream);
                             var       sb            = new StringBuilder();
                             for(var i = 0; i < hash.Length; i++)
@@ -1187,6 +1193,8 @@ namespace TellaRix.Controls
                                     {
                                         sendTries++;
                                         exception = true;
+                                        if(sendTries >= 3)
+                                            throw;
                                     }
                                 } while (exception && (sendTries < 3));
                                 DateTime  current = DateTime.Now;
@@ -1267,8 +1275,10 @@ namespace TellaRix.Controls
                         }
                         finally
                         {
+                            if(inputStream != null)
+                                inputStream.Close();
                             Registry.MainWindow.ClearDropDownMessage(string.Format("_upload_{0}", fileInfo.Name));
-                            _ongoingXferCount--;
+                            Interlocked.Decrement(ref _ongoingXferCount);
                         }
                     }
                     catch(Exception ex)

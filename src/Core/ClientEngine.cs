@@ -17,6 +17,7 @@ namespace TellaRix.Core
         private InstanceContext _instanceContext;
         private ServiceSoapClient _garsaraSvc;
         private bool _connectionFaulted;
+        private readonly object _clientLock = new object();
         public ServiceSoapClient GARSARASvcClient
         {
             get { return _garsaraSvc; }
@@ -60,11 +61,15 @@ namespace TellaRix.Core
                     message.SenderMacAddress = Registry.MacAddress;
                     message.SenderTimeStamp = DateTime.Now;
                     message.SenderVersion = Registry.CurrentVersion;
-                    // A faulted WCF channel cannot be reused, so a new client replaces it before
-                    // the call.
-                    if (_garsaraSvc.State == CommunicationState.Faulted)
+                    // A faulted WCF channel cannot be reused, so it is released and a new client
+                    // replaces it before the call, by one thread at a time.
+                    lock (_clientLock)
                     {
-                        _garsaraSvc = new ServiceSoapClient();
+                        if (_garsaraSvc.State == CommunicationState.Faulted)
+                        {
+                            _garsaraSvc.Abort();
+                            _garsaraSvc = new ServiceSoapClient();
+                        }
                     }
                     GARSARAMessage serverResponse = _garsaraSvc.HandleServerMessage(message);
                     if (_connectionFaulted)

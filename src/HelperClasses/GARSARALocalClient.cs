@@ -85,17 +85,17 @@ namespace TellaRix.HelperClasses
                 get
                 {
                     // The bitmap is decoded again on every read. Without image data,
-                    // Images\blank2.png next to the executable is loaded instead, and a missing
-                    // file throws.
+                    // Images\blank2.png next to the executable is loaded instead and released once
+                    // copied, and a missing file throws.
                     if (ImageData != null)
                     {
                         return HelperFunctions.GetBitmapFromImage(HelperFunctions.ByteArrayToImage(ImageData));
                     }
                     else
                     {
-                        System.Drawing.Image img = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath +
-                                                   "\\Images\\blank2.png");
-                        return HelperFunctions.GetBitmapFromImage(img);
+                        using (System.Drawing.Image img = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath +
+                                                   "\\Images\\blank2.png"))
+                            return HelperFunctions.GetBitmapFromImage(img);
                     }
                 }
             }

@@ -24,6 +24,8 @@ namespace TellaRix.HelperClasses
         {
             // This steps past the wrapper element the serializer leaves the reader on.
             reader.Read();
+            reader.MoveToContent();
+            bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement("dictionary");
             while (reader.NodeType != XmlNodeType.EndElement)
             {
@@ -35,6 +37,9 @@ namespace TellaRix.HelperClasses
                 // Add throws on a duplicate key in the XML.
                 this.Add(key, value);
             }
+            if (!isEmpty)
+                reader.ReadEndElement();
+            // The wrapper's end tag, so the serializer goes on with the next member.
             reader.ReadEndElement();
         }
 

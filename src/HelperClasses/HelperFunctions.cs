@@ -128,7 +128,10 @@ namespace TellaRix.HelperClasses
         public static void FadeIn(UIElement element, TimeSpan duration)
         {
             if (!Registry.Settings.WindowAnimations)
+            {
+                ((FrameworkElement)element).Visibility = Visibility.Visible;
                 return;
+            }
 
             ((FrameworkElement)element).Visibility = Visibility.Visible;
             var dblAnimation = new DoubleAnimation(element.Opacity, 1, duration);
@@ -137,7 +140,10 @@ namespace TellaRix.HelperClasses
         public static void FadeOut(UIElement element, TimeSpan duration)
         {
             if (!Registry.Settings.WindowAnimations)
+            {
+                ((FrameworkElement)element).Visibility = Visibility.Hidden;
                 return;
+            }
             var dblAnimation = new DoubleAnimation(1, 0, duration);
             dblAnimation.Completed += (s, a) => ((FrameworkElement)element).Visibility = Visibility.Hidden;
             element.BeginAnimation(UIElement.OpacityProperty, dblAnimation);
@@ -204,7 +210,11 @@ namespace TellaRix.HelperClasses
                     HelperFunctions.SaveSettings();
                 }
             }
-            catch { }
+            catch
+            {
+                // The file is there but cannot be opened: run on the defaults, leaving the file as it is.
+                Registry.Settings = new GARSARASettings();
+            }
         }
 
         public static void SaveSettings()

@@ -51,20 +51,20 @@ namespace TellaRix.HelperClasses
             // Null entries are dropped first, so the loop below never calls through a null
             // reference.
             RemoveDeadListeners();
-            // Indexing re-reads Count each pass, so a listener that registers or unregisters
-            // during a call does not throw, as foreach would.
-            for (int i = 0; i < _messageListeners.Count; i++)
+            // The loop runs over a copy, so a listener that registers or unregisters during a call
+            // neither throws nor makes the next listener miss the message.
+            foreach (IMessageListener listener in _messageListeners.ToArray())
             {
-                _messageListeners[i].NotifyServerMessage(message);
+                listener.NotifyServerMessage(message);
             }
         }
 
         public static void NotifyListeners(LocalMessage message)
         {
             RemoveDeadListeners();
-            for (int i = 0; i < _messageListeners.Count; i++)
+            foreach (IMessageListener listener in _messageListeners.ToArray())
             {
-                _messageListeners[i].NotifyLocalMessage(message);
+                listener.NotifyLocalMessage(message);
             }
         }
 

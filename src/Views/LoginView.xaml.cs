@@ -79,10 +79,10 @@ namespace TellaRix.Views
                         break;
                     case MessageTypes.USER_CREATION_SUCCESS:
                         Registry.MainWindow.SetDropDownMessage("User creation successful, logging in...", Colors.White, Colors.LimeGreen, "_loginview_");
-                        // Fill the login fields with the new account's credentials and log in
-                        // through the normal path. That path also applies the "Remember me" choice
-                        // and disables the view again.
-                        _usernameTB.Text = _createUsernameTB.Text;
+                        // Fill the login fields with the new account's credentials, its name
+                        // normalized as the account stores it, and log in through the normal path.
+                        // That path also applies the "Remember me" choice and disables the view again.
+                        _usernameTB.Text = _createUsernameTB.Text.Trim().ToLower();
                         _passwordTB.Password = _createPasswordTB.Password;
                         OnLogin(this, null);
                         break;

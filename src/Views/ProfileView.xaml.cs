@@ -192,6 +192,7 @@ namespace TellaRix.Views
                         {Stretch = Stretch.Uniform};
                     // RawFormat keeps the bytes in the file's own image format.
                     _imageData = HelperFunctions.ImageToByteArray(image, image.RawFormat);
+                    image.Dispose();
                     _imageChanged = true;
                 }
                 catch { }
@@ -204,6 +205,7 @@ namespace TellaRix.Views
             System.Drawing.Image image = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\Images\\blank2.png");
             _imageBorder.Background = new ImageBrush(HelperFunctions.GetBitmapFromImage(image))
                 { Stretch = Stretch.Uniform };
+            image.Dispose();
             _imageData = null;
             _imageChanged = true;
         }

@@ -198,8 +198,10 @@ namespace TellaRix.Views
                 // The banner is shown only if saving and notifying did not throw.
                 Registry.MainWindow.SetDropDownMessage("New Options Applied.", Colors.White, Colors.SlateBlue, 3500);
             }
-            catch
-            {  // ignored
+            catch (Exception ex)
+            {
+                HelperFunctions.LogException(ex);
+                Registry.MainWindow.SetDropDownMessage("Unable to apply the new options.", Colors.White, Colors.Red, 5000);
             }
         }
 

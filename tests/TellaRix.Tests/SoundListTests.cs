@@ -6,8 +6,8 @@ using Xunit;
 namespace TellaRix.Tests
 {
     /// <summary>
-    /// The per-contact sound setting, stored as the settings file stores its SoundList: the last
-    /// property of the settings element.
+    /// The per-contact sound setting, stored as the settings file stores its SoundList: a property
+    /// of the settings element.
     /// </summary>
     public class SoundListTests
     {
@@ -15,6 +15,7 @@ namespace TellaRix.Tests
         {
             public string LastUsername { get; set; }
             public HashtableSerailizable SoundList { get; set; }
+            public string LastPassword { get; set; }
         }
 
         [Fact]
@@ -34,6 +35,25 @@ namespace TellaRix.Tests
             Assert.Equal(2, read.SoundList.Count);
             Assert.Equal("True", read.SoundList["ann"]);
             Assert.Equal("False", read.SoundList["bob"]);
+        }
+
+        [Fact]
+        public void PropertiesAfterTheListAreReadBackWhetherItIsEmptyOrNot()
+        {
+            var serializer = new XmlSerializer(typeof(StoredSettings));
+            foreach (int count in new[] { 0, 1 })
+            {
+                var sounds = new HashtableSerailizable();
+                if (count > 0)
+                    sounds.Add("ann", true);
+                var file = new StringWriter();
+                serializer.Serialize(file, new StoredSettings { SoundList = sounds, LastPassword = "secret" });
+
+                var read = (StoredSettings)serializer.Deserialize(new StringReader(file.ToString()));
+
+                Assert.Equal(count, read.SoundList.Count);
+                Assert.Equal("secret", read.LastPassword);
+            }
         }
     }
 }
