@@ -127,13 +127,10 @@ namespace TellaRix.HelperClasses
 
         public static void FadeIn(UIElement element, TimeSpan duration)
         {
-            if (!Registry.Settings.WindowAnimations)
-            {
-                ((FrameworkElement)element).Visibility = Visibility.Visible;
-                return;
-            }
-
             ((FrameworkElement)element).Visibility = Visibility.Visible;
+            if (!Registry.Settings.WindowAnimations)
+                return;
+
             var dblAnimation = new DoubleAnimation(element.Opacity, 1, duration);
             element.BeginAnimation(UIElement.OpacityProperty, dblAnimation);
         }
