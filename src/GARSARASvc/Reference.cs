@@ -733,38 +733,6 @@ namespace TellaRix.GARSARASvc {
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.Runtime.Serialization.DataContractAttribute(Name="GetWebStreamRequestBody", Namespace="http://tempuri.org/")]
-    public partial class GetWebStreamRequestBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public string url;
-        
-        public GetWebStreamRequestBody() {
-        }
-        
-        public GetWebStreamRequestBody(string url) {
-            this.url = url;
-        }
-    }
-    
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
-    [System.Runtime.Serialization.DataContractAttribute(Name="GetWebStreamResponseBody", Namespace="http://tempuri.org/")]
-    public partial class GetWebStreamResponseBody {
-        
-        [System.Runtime.Serialization.DataMemberAttribute(EmitDefaultValue=false, Order=0)]
-        public byte[] GetWebStreamResult;
-        
-        public GetWebStreamResponseBody() {
-        }
-        
-        public GetWebStreamResponseBody(byte[] GetWebStreamResult) {
-            this.GetWebStreamResult = GetWebStreamResult;
-        }
-    }
-    
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ServiceModel.MessageContractAttribute(IsWrapped=false)]
     public partial class GetWebStreamResponse {
         
