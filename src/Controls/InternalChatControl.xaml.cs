@@ -1131,7 +1131,7 @@ namespace TellaRix.Controls
                                     para.Inlines.Add(leftRun);
                                     para.Inlines.Add(cancelRun);
                                     _incomingTB.Document.Blocks.Add(para);
-                                    sizeRun.Text = ((double)fileInfo.Length / (double)1048576).ToString("0.000MB");
+                                    sizeRun.Text = ((double)fileInfo.Length / 1048576).ToString("0.000MB");
 
                                     cancelRun.MouseDown += delegate(object sender, MouseButtonEventArgs e)
                                                            {
@@ -1173,7 +1173,7 @@ namespace TellaRix.Controls
                                 {
                                     message.MessageType    = MessageTypes.FILE_XFER_PART_REQUEST;
                                     message.Message        = bytes;
-                                    message.ExtraInfo1     = md5.ToString();
+                                    message.ExtraInfo1     = md5;
                                     message.ExtraInfo2     = totalBytesRead;
                                     message.ExtraInfo3     = bytesRead;
                                     message.ExtraInfo4     = add;
@@ -1241,8 +1241,8 @@ namespace TellaRix.Controls
                             }
                             newMessage.ExtraInfo1 = fileInfo.Name;
                             newMessage.ExtraInfo2 =
-                                ((double)fileInfo.Length / (double)(1048576)).ToString("0.000MB");
-                            newMessage.ExtraInfo3 = md5.ToString() + ".zip";
+                                ((double)fileInfo.Length / 1048576).ToString("0.000MB");
+                            newMessage.ExtraInfo3 = md5 + ".zip";
                             newMessage.ExtraInfo4 = fileInfo.Length;
 
                             Registry.Engine.SendMessageToServer(newMessage);

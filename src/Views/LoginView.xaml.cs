@@ -92,7 +92,7 @@ namespace TellaRix.Views
                         Registry.MainWindow.SetDropDownMessage(message.Message as string, Colors.White, Colors.OrangeRed, "_loginview_");
                         break;
                 }
-            }), new object[0]);
+            }));
         }
 
         public void NotifyLocalMessage(LocalMessage message)
@@ -105,7 +105,7 @@ namespace TellaRix.Views
                     // it as it is.
                     this.IsEnabled = true;
                 }
-            }), new object[0]);
+            }));
         }
         #endregion
 
