@@ -26,13 +26,11 @@ namespace TellaRix.HelperClasses
             if (byteArrayIn != null)
             {
                 MemoryStream ms = new MemoryStream(byteArrayIn);
-                Image returnImage = Image.FromStream(ms);
-                return returnImage;
+                return Image.FromStream(ms);
             }
             else
             {
-                Image returnImage = Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\Images\\blank2.png");
-                return returnImage;
+                return Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\Images\\blank2.png");
             }
         }
         #endregion
@@ -127,7 +125,7 @@ namespace TellaRix.HelperClasses
 
         public static void FadeIn(UIElement element, TimeSpan duration)
         {
-            ((FrameworkElement)element).Visibility = Visibility.Visible;
+            element.Visibility = Visibility.Visible;
             if (!Registry.Settings.WindowAnimations)
                 return;
 
@@ -138,11 +136,11 @@ namespace TellaRix.HelperClasses
         {
             if (!Registry.Settings.WindowAnimations)
             {
-                ((FrameworkElement)element).Visibility = Visibility.Hidden;
+                element.Visibility = Visibility.Hidden;
                 return;
             }
             var dblAnimation = new DoubleAnimation(1, 0, duration);
-            dblAnimation.Completed += (s, a) => ((FrameworkElement)element).Visibility = Visibility.Hidden;
+            dblAnimation.Completed += (s, a) => element.Visibility = Visibility.Hidden;
             element.BeginAnimation(UIElement.OpacityProperty, dblAnimation);
         }
 
