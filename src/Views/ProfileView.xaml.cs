@@ -160,9 +160,9 @@ namespace TellaRix.Views
             OnFontSelectionChanged(sender, null);
         }
 
-        private void OnFontColourChanged(Color obj)
+        private void OnFontColourChanged(Color colour)
         {
-            _profileFontColourChooser.SelectedColor = obj;
+            _profileFontColourChooser.SelectedColor = colour;
             OnFontSelectionChanged(null, null);
         }
 

@@ -28,8 +28,8 @@ namespace TellaRix.Views
             Registry.RegisterListener(this);
 
             // Get assembly for build number
-            string version = System.Windows.Forms.Application.StartupPath;
-            System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(version);
+            string startupPath = System.Windows.Forms.Application.StartupPath;
+            System.IO.DirectoryInfo dirInfo = new System.IO.DirectoryInfo(startupPath);
             // The build number is the name of the folder the executable runs from. For example, a
             // start path ending in "\1.0.42" gives "1.0.42".
             string buildNumber = dirInfo.Name;
@@ -108,9 +108,9 @@ namespace TellaRix.Views
         /// The colour picker's event supplies the new colour, which is copied back to the chooser
         /// before the sample is redrawn.
         /// </summary>
-        private void OnFontColourChanged(Color obj)
+        private void OnFontColourChanged(Color colour)
         {
-            this._systemFontColourChooser.SelectedColor = obj;
+            this._systemFontColourChooser.SelectedColor = colour;
             OnFontSelectionChanged(null, null);
         }
 
