@@ -779,7 +779,7 @@ namespace TellaRix.Controls
                    && (uri.Scheme != Uri.UriSchemeFile))
                     Process.Start(uri.AbsoluteUri);
             }
-            catch(Exception ex) { }
+            catch { }
         }
 
         void browser_Navigating(object sender, NavigatingCancelEventArgs e)
