@@ -1157,7 +1157,7 @@ namespace TellaRix.Controls
                                                            {
                                                                if(!cancel)
                                                                {
-                                                                   pb.Value = (((double)totalBytesRead) * 100) / ((double)inputStream.Length);
+                                                                   pb.Value = (((double)totalBytesRead) * 100) / inputStream.Length;
                                                                    speedRun.Text = speed.ToString("0.00KBs");
                                                                    elapsedRun.Text = new TimeSpan(0, 0, (int)seconds).ToString();
                                                                    leftRun.Text = (new TimeSpan(0, 0, (int) ((fileInfo.Length - totalBytesRead)/(speed*1024)))).ToString();
